@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Xml.Serialization;
 
 namespace EPortoCoreLib.Data
 {
@@ -30,6 +31,7 @@ namespace EPortoCoreLib.Data
 			}
 		}
 
+		[XmlIgnore]
 		public Dictionary<string, ExtraService> ExtraServicesDict
 		{
 			get

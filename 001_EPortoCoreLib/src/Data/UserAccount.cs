@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Xml.Serialization;
 using EPortoCoreLib.Classes;
 using EPortoCoreLib.Enums;
 
@@ -63,6 +64,7 @@ namespace EPortoCoreLib.Data
         
 		public bool SaveJournal { get; set; } = true;
         
+        [XmlIgnore]
         public int Wallet
         {
             get { return wallet; }
@@ -88,6 +90,7 @@ namespace EPortoCoreLib.Data
 			}
         }
 
+        [XmlIgnore]
         public bool AuthenticatedApp
         {
             get
@@ -101,6 +104,7 @@ namespace EPortoCoreLib.Data
             }
         }
 
+        [XmlIgnore]
         public bool AuthenticatedRefund
         {
             get
@@ -114,6 +118,7 @@ namespace EPortoCoreLib.Data
             }
         }
 
+        [XmlIgnore]
         public Credentials Credentials
 		{
 			// Created on first access, so Name and Password always find a Credentials object.
@@ -121,10 +126,14 @@ namespace EPortoCoreLib.Data
 			set { credentials = value; }
 		}
 
+        [XmlIgnore]
         public string UserTokenApp { get; set; }
+        [XmlIgnore]
         public string UserTokenAppRefund { get; set; }
+		[XmlIgnore]
 		public DateTime CreationTimeRefundToken { get; private set; }
 		
+		[XmlIgnore]
 		public List<Transaction> Transactions
 		{
 			get
@@ -164,6 +173,14 @@ namespace EPortoCoreLib.Data
         public UserAccount()
 		{
 
+		}
+
+		/// <summary>
+		/// The account store writes the password only when SaveCredentials is set.
+		/// </summary>
+		public bool ShouldSerializePassword()
+		{
+			return SaveCredentials;
 		}
 
 		public void Save()

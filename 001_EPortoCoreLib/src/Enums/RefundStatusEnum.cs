@@ -1,0 +1,10 @@
+namespace EPortoCoreLib.Enums
+{
+	/// <summary>
+	/// Refund state of a franking; None means no refund was asked for.
+	/// </summary>
+	public enum RefundStatusEnum
+	{
+		None
+	}
+}
