@@ -12,5 +12,7 @@ namespace EPortoCoreLib.Classes
 		public static TransactionStore TransactionStore { get; } = new TransactionStore();
 
 		public static ProductStore ProductStore { get; } = new ProductStore();
+
+		public static EPortoService EPortoService { get; } = new EPortoService();
 	}
 }
