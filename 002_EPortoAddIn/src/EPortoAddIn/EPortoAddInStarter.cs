@@ -19,7 +19,6 @@ using Microsoft.Win32;
 using EPortoCoreLib.Interfaces;
 using System.Windows.Forms;
 using EPortoAddIn.Classes.States.Multi;
-using EPortoAddIn.Classes.States.Single;
 using EPortoAddIn.Classes.States.MultiFranking;
 using EPortoGui.Enums;
 using EPortoCoreLib.Enums;

@@ -1,20 +1,13 @@
 using EPortoAddIn.Classes;
-using EPortoAddIn.Classes.Environment;
-using EPortoAddIn.Classes.Product.EPorto;
 using EPortoAddIn.Classes.States;
-using EPortoAddIn.Classes.States.Empty;
-using EPortoAddIn.Classes.States.Error;
 using EPortoAddIn.Classes.States.Multi;
-using EPortoAddIn.Classes.Valuation.Style;
 using EPortoAddIn.Windows.Dialogs;
 using EPortoCoreLib.Classes;
-using EPortoCoreLib.Classes.User.Account;
 using EPortoCoreLib.Enums;
 using EPortoCoreLib.Interfaces;
 using EPortoGui;
 using EPortoGui.Enums;
 using EPortoGui.Interfaces;
-using EPortoGui.UI.AutomationProviders.ExternalAutomationProviders;
 using EPortoUpdate;
 using EPortoUpdate.Tasks;
 using Microsoft.Office.Core;
@@ -28,25 +21,13 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using Word = Microsoft.Office.Interop.Word;
-using EPortoAddIn.Classes.States.Single;
 using EPortoAddIn.Classes.States.MultiFranking;
-using EPortoAddIn.Classes.Environment.Constants;
 using Document = Microsoft.Office.Interop.Word.Document;
 using System.Runtime.InteropServices;
-using EPortoCoreLib.Classes.User;
-using EPortoAddIn.Classes.MailMerge;
-using EPortoAddIn.Classes.MailMerge.DSProvider;
 using EPortoCoreLib.Data;
 using System.Net.NetworkInformation;
-using EPortoAddIn.Classes.Valuation.Style.Word;
-using EPortoGui.Interfaces.Properties;
 using Microsoft.Win32.SafeHandles;
-using Microsoft.Office.Interop.Excel;
-using AutomationElements = EPortoGui.UI.AutomationProviders.AutomationObjectDispenser;
-using EPortoAddIn.Resources.PPLResources;
-using EPortoGui.Exceptions;
 using System.Diagnostics;
-using EPortoCoreLib.Data.Matrix;
 
 namespace EPortoAddIn
 {
@@ -315,6 +296,14 @@ namespace EPortoAddIn
             }
         }
 
+        protected override Word.Document ActiveWordDocument
+        {
+            get
+            {
+                return WordDocument;
+            }
+        }
+
         public Word.Application WordApplication
         {
             get
@@ -378,6 +367,32 @@ namespace EPortoAddIn
         }
         
         
+        /// <summary>
+        /// Hooks each Word event handler to its event. Quit is hooked through the events
+        /// interface, because on Word's application Quit is a method as well.
+        /// </summary>
+        private void RegisterEvents()
+        {
+            WordApplication.EPostagePropertyDialog += WordApplication_EPostagePropertyDialog;
+            WordApplication.EPostageInsertEx += WordApplication_EPostageInsertEx;
+            WordApplication.EPostageInsert += WordApplication_EPostageInsert;
+            ((Word.ApplicationEvents4_Event)WordApplication).Quit += appEvents_Quit;
+            WordApplication.WindowBeforeDoubleClick += DocumentEvents_WindowBeforeDoubleClick;
+            WordApplication.DocumentBeforePrint += DocumentEvents_DocumentBeforePrint;
+            WordApplication.DocumentOpen += DocumentEvents_DocumentOpen;
+            WordApplication.DocumentChange += DocumentEvents_DocumentChange;
+            WordApplication.DocumentBeforeSave += DocumentEvents_DocumentBeforeSave;
+            WordApplication.DocumentBeforeClose += DocumentEvents_DocumentBeforeClose;
+            WordApplication.MailMergeBeforeMerge += WordApplication_MailMergeBeforeMerge;
+            WordApplication.MailMergeBeforeRecordMerge += WordApplication_MailMergeBeforeRecordMerge;
+            WordApplication.MailMergeAfterRecordMerge += WordApplication_MailMergeAfterRecordMerge;
+            WordApplication.MailMergeAfterMerge += WordApplication_MailMergeAfterMerge;
+            WordApplication.MailMergeDataSourceValidate += WordApplication_MailMergeDataSourceValidate;
+            WordApplication.MailMergeDataSourceLoad += WordApplication_MailMergeDataSourceLoad;
+            WordApplication.MailMergeWizardStateChange += WordApplication_MailMergeWizardStateChange;
+            Log.Info("Word events registered...");
+        }
+
         internal bool MailMergeRecepientsUseExistingListEPorto()
         {
             Log.Info("EPortoAddinManager.MailMergeRecepientsUseExistingListEPorto");

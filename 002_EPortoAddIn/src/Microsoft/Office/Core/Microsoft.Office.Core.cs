@@ -35,4 +35,18 @@ namespace Microsoft.Office.Core
     [return: MarshalAs(UnmanagedType.BStr)]
     string GetCustomUI([In, MarshalAs(UnmanagedType.BStr)] string RibbonID);
   }
+
+  /// <summary>
+  /// The ribbon Office hands to the onLoad callback; Invalidate makes Office ask every get*
+  /// callback again. The GUID must stay the Office IRibbonUI IID.
+  /// </summary>
+  [ComImport]
+  [Guid("000C03A7-0000-0000-C000-000000000046")]
+  [TypeIdentifier]
+  public interface IRibbonUI
+  {
+    [DispId(1)]
+    [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+    void Invalidate();
+  }
 }

@@ -1,0 +1,10 @@
+namespace EPortoGui.Enums
+{
+    /// <summary>
+    /// Which user interface a GUI manager builds.
+    /// </summary>
+    public enum GuiType
+    {
+        EPortoAddIn
+    }
+}
