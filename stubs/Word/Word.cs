@@ -1,6 +1,7 @@
 // STAND-IN: a plain stand-in of Microsoft Word's interop assembly (Word, the host program, is not
-// rebuilt). It holds only the members the add-in calls, as plain classes, and a few host-side
-// calls (Raise..., Execute) with which a program plays Word's part. No COM is involved.
+// rebuilt). It holds only the members the add-in calls, as plain classes, and a few
+// host-side calls (add a document, open a mail merge data source) with which a program plays
+// Word's part. No COM is involved.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -111,70 +112,9 @@ namespace Microsoft.Office.Interop.Word
             DocumentChange?.Invoke();
         }
 
-        /// <summary>
-        /// Prints the active document unless a handler cancels; true when it was printed.
-        /// </summary>
-        public bool RaisePrint()
-        {
-            bool cancel = false;
-            DocumentBeforePrint?.Invoke(ActiveDocument, ref cancel);
-            return !cancel;
-        }
-
-        public bool RaiseSave()
-        {
-            bool saveAsUI = false, cancel = false;
-            DocumentBeforeSave?.Invoke(ActiveDocument, ref saveAsUI, ref cancel);
-            return !cancel;
-        }
-
-        public bool RaiseDoubleClick()
-        {
-            bool cancel = false;
-            WindowBeforeDoubleClick?.Invoke(Selection, ref cancel);
-            return cancel;
-        }
-
-        public void RaiseQuit()
-        {
-            Quit?.Invoke();
-        }
-
-        public void RaiseMailMergeDataSourceLoad(Document doc)
+        internal void RaiseMailMergeDataSourceLoad(Document doc)
         {
             MailMergeDataSourceLoad?.Invoke(doc);
-        }
-
-        /// <summary>
-        /// Merges every record of the document's data source into a new document, raising the
-        /// merge events as Word does; a record whose before-merge handler cancels is skipped.
-        /// </summary>
-        internal Document ExecuteMerge(Document doc)
-        {
-            MailMergeDataSource source = doc.MailMerge.DataSource;
-            bool cancel = false;
-            MailMergeBeforeMerge?.Invoke(doc, 1, source.RecordCount, ref cancel);
-            Document result = new Document(this, string.Empty);
-            for (int record = 1; record <= source.RecordCount && !cancel; record++)
-            {
-                source.ActiveRecord = (WdMailMergeActiveRecord)record;
-                bool skip = false;
-                MailMergeBeforeRecordMerge?.Invoke(doc, ref skip);
-                if (!skip)
-                {
-                    result.Append(doc.Content.Text + "\f");
-                    result.InlineShapes.Pictures.AddRange(doc.InlineShapes.Pictures);
-                }
-                MailMergeAfterRecordMerge?.Invoke(doc);
-            }
-            Documents.Open(result);
-            MailMergeAfterMerge?.Invoke(doc, result);
-            return result;
-        }
-
-        internal void RaiseDocumentOpen(Document doc)
-        {
-            DocumentOpen?.Invoke(doc);
         }
 
         #endregion
@@ -204,13 +144,6 @@ namespace Microsoft.Office.Interop.Word
             documents.Add(doc);
             application.RaiseDocumentChange(doc);
             return doc;
-        }
-
-        internal void Open(Document doc)
-        {
-            documents.Add(doc);
-            application.RaiseDocumentOpen(doc);
-            application.RaiseDocumentChange(doc);
         }
 
         public IEnumerator GetEnumerator()
@@ -259,10 +192,6 @@ namespace Microsoft.Office.Interop.Word
             text.Remove(start, end - start).Insert(start, value ?? string.Empty);
         }
 
-        internal void Append(string value)
-        {
-            text.Append(value);
-        }
     }
 
     /// <summary>
@@ -382,11 +311,6 @@ namespace Microsoft.Office.Interop.Word
             MainDocumentType = WdMailMergeMainDocType.wdFormLetters;
             DataSource.Open(Name, records, mapping);
             document.Application.RaiseMailMergeDataSourceLoad(document);
-        }
-
-        public Document Execute()
-        {
-            return document.Application.ExecuteMerge(document);
         }
     }
 
