@@ -6,10 +6,13 @@ using System;
 using System.Linq;
 using System.Runtime.InteropServices;
 using EPortoAddIn;
+using Microsoft.Office.Core;
 using Word = Microsoft.Office.Interop.Word;
 
-namespace WordHost
+namespace Microsoft.Office.Core
 {
+    // Office's ribbon interfaces, declared as the add-in declares them: embedded COM types that
+    // the runtime matches by name and GUID.
     [ComImport, Guid("000C03A7-0000-0000-C000-000000000046"), TypeIdentifier]
     public interface IRibbonUI
     {
@@ -23,7 +26,10 @@ namespace WordHost
         [DispId(1)]
         string Id { get; }
     }
+}
 
+namespace WordHost
+{
     internal class Ribbon : IRibbonUI
     {
         public void Invalidate()

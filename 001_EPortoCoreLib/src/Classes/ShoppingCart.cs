@@ -53,6 +53,7 @@ namespace EPortoCoreLib.Classes
 				Items[i].ImageFile = Path.Combine(FileHelper.FrankingsFolder, stamps[i].Key + ".png");
 				File.WriteAllBytes(Items[i].ImageFile, stamps[i].Value);
 				transaction.Add(Items[i]);
+				transaction.Frankings[i].Id = i + 1;
 			}
 			if (userAccount.SaveJournal)
 			{

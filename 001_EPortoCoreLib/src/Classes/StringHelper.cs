@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Runtime.InteropServices;
 using System.Security;
+using System.Text.RegularExpressions;
 
 namespace EPortoCoreLib.Classes
 {
@@ -19,7 +20,7 @@ namespace EPortoCoreLib.Classes
 			{
 				return null;
 			}
-			return text.Replace("\r\n", replacement).Replace("\r", replacement).Replace("\n", replacement);
+			return Regex.Replace(text, "\r\n|\r|\n", replacement);
 		}
 
 		public static string SecureStringToString(this SecureString secureString)

@@ -148,7 +148,8 @@ namespace EPortoAddIn.Classes
             else
             {
                 Word.Selection selection = ActiveWordDocument.Application.Selection;
-                if (string.IsNullOrWhiteSpace(selection.Text))
+                // A collapsed selection in Word still answers the character after it as its text.
+                if (selection.Start == selection.End || string.IsNullOrWhiteSpace(selection.Text))
                 {
                     Notify.ShowInfoMsgAddin(ResourcesProvider.MessageStore.Get("NOTF_NO_ADDRESS_SELECTED"));
                     return;
@@ -164,8 +165,12 @@ namespace EPortoAddIn.Classes
         public void EPortoEdit()
         {
             Log.Info();
+            if (placeholder == null || !DefaultState.FrankingPending(this))
+            {
+                return;
+            }
             Product product = ChooseProduct();
-            if (product == null || placeholder == null)
+            if (product == null)
             {
                 return;
             }
@@ -203,7 +208,7 @@ namespace EPortoAddIn.Classes
                 Notify.ShowErrorMsgAddin(ResourcesProvider.EPortoService.LastError);
                 return;
             }
-            if (State is DefaultState && placeholder != null)
+            if (AddInContext.Franking != null && ShoppingCart.Items.Contains(AddInContext.Franking))
             {
                 // A single franking's placeholder becomes its stamp.
                 ShowStamp(AddInContext.Franking.ImageFile);

@@ -12,7 +12,7 @@ namespace EPortoAddIn.Windows.Dialogs
     /// </summary>
     public class ProductDialog : Form
     {
-        private readonly ListBox productList = new ListBox { Left = 12, Top = 12, Width = 420, Height = 200 };
+        private readonly ListBox productList = new ListBox { Left = 12, Top = 12, Width = 420, Height = 200, FormattingEnabled = true };
 
         public Product SelectedProduct
         {
