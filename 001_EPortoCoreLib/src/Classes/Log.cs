@@ -19,9 +19,12 @@ namespace EPortoCoreLib.Classes
 
 		#region Methods
 
+		/// <summary>
+		/// The first line written after this finds the log file in the add-in's folder.
+		/// </summary>
 		public static void InitLogging()
 		{
-			logFile = Path.Combine(FileHelper.GetManifestFolder, "EPorto.log");
+			logFile = null;
 			Info("Logging started.");
 		}
 
@@ -69,7 +72,7 @@ namespace EPortoCoreLib.Classes
 			{
 				lock (padlock)
 				{
-					File.AppendAllText(logFile ?? Path.Combine(FileHelper.GetManifestFolder, "EPorto.log"), text);
+					File.AppendAllText(logFile ?? (logFile = Path.Combine(FileHelper.GetManifestFolder, "EPorto.log")), text);
 				}
 			}
 			catch (IOException)

@@ -182,7 +182,7 @@ namespace EPortoAddIn.Classes
             {
                 AddInContext.Franking.Product = product;
             }
-            placeholder.Text = string.Format(ResourcesProvider.MessageStore.Get("PLACEHOLDER_TEXT"), product.Name);
+            placeholder.Text = PlaceholderText(product);
             RefreshUI();
         }
 
@@ -410,7 +410,7 @@ namespace EPortoAddIn.Classes
         {
             if (MailMergeFranking != null && placeholder != null && ShoppingCart.Purchased)
             {
-                placeholder.Text = string.Format(ResourcesProvider.MessageStore.Get("PLACEHOLDER_TEXT"), MailMergeFranking.Product.Name);
+                placeholder.Text = PlaceholderText(MailMergeFranking.Product);
             }
         }
 
@@ -518,8 +518,13 @@ namespace EPortoAddIn.Classes
             object start = position;
             object end = position;
             placeholder = ActiveWordDocument.Range(ref start, ref end);
-            placeholder.Text = string.Format(ResourcesProvider.MessageStore.Get("PLACEHOLDER_TEXT"), product.Name) + "\r";
+            placeholder.Text = PlaceholderText(product) + "\r";
             placeholder.End -= 1;
+        }
+
+        private static string PlaceholderText(IProduct product)
+        {
+            return string.Format(ResourcesProvider.MessageStore.Get("PLACEHOLDER_TEXT"), product.Name);
         }
 
         private void ShowStamp(string imageFile)
