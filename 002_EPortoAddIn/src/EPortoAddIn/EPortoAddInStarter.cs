@@ -338,8 +338,10 @@ namespace EPortoAddIn
                         else
                         {
                             // Any other document on this button is turned into a plain document,
-                            // which removes its mail merge main document setting.
-                            AddinManager.WordDocument.MailMerge.MainDocumentType = WdMailMergeMainDocType.wdNotAMergeDocument;
+                            // which removes its mail merge main document setting; with no document
+                            // open there is none to change.
+                            if (AddinManager.WordDocument != null)
+                                AddinManager.WordDocument.MailMerge.MainDocumentType = WdMailMergeMainDocType.wdNotAMergeDocument;
                             break;
                         }
 

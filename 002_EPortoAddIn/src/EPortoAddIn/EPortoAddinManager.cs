@@ -451,9 +451,8 @@ namespace EPortoAddIn
             Log.Info();
             try
             {
-                // WordDocument can be null here, which throws NullReferenceException; only
-                // COMException is caught.
-                if (WordDocument.MailMerge.MainDocumentType != WdMailMergeMainDocType.wdNotAMergeDocument)
+                // WordDocument is null while no document is open; that is no mail merge either.
+                if (WordDocument != null && WordDocument.MailMerge.MainDocumentType != WdMailMergeMainDocType.wdNotAMergeDocument)
                 {
                     string info = ResourcesProvider.MessageStore.Get("NOTF_LOADED_ADDRESSES_WILL_BE_DISCARDED");
                     if (Notify.ApplyInfoMsgAddin(info) == System.Windows.Forms.DialogResult.Yes)

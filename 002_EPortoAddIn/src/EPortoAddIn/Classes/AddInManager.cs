@@ -147,9 +147,10 @@ namespace EPortoAddIn.Classes
             }
             else
             {
-                Word.Selection selection = ActiveWordDocument.Application.Selection;
-                // A collapsed selection in Word still answers the character after it as its text.
-                if (selection.Start == selection.End || string.IsNullOrWhiteSpace(selection.Text))
+                Word.Selection selection = ActiveWordDocument?.Application.Selection;
+                // No document open: nothing is selected. A collapsed selection in Word still
+                // answers the character after it as its text.
+                if (selection == null || selection.Start == selection.End || string.IsNullOrWhiteSpace(selection.Text))
                 {
                     Notify.ShowInfoMsgAddin(ResourcesProvider.MessageStore.Get("NOTF_NO_ADDRESS_SELECTED"));
                     return;
