@@ -207,7 +207,6 @@ namespace EPortoAddIn
         public void OnBeginShutdown(ref Array custom)
         {
             Log.Info("Add-in is unloading.");
-            object missing = System.Reflection.Missing.Value;
         }
         #endregion
 
@@ -268,8 +267,7 @@ namespace EPortoAddIn
             {
                 // difficult situation: after an update the ribbon is first loaded
                 // and some buttons are initialized here
-                IAddInState defaultState = new DefaultState(AddinManager);
-                AddinManager.State = defaultState;
+                AddinManager.State = new DefaultState(AddinManager);
             }
 
             try
